@@ -76,7 +76,9 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer.Tests
 		{
 			Run(new SimpleDirectXRenderer { ShowVectorAttribute = true }, new CubeSource());
 
-			Assert.Contains("; draw LineList 8 Position, Normal Solid lighting on cull None diffuse ff00ff00; ", WaitFor(Mono));
+			string frame = WaitFor(Mono);
+			Assert.Contains("; draw LineList 8 Position, Normal Solid lighting on cull None diffuse ff00ff00; ", frame);
+			Assert.EndsWith("; text ", frame); // no help unless ShowHelp is set
 		}
 
 		[Fact]
