@@ -142,6 +142,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 
 		private SimpleDirectXRendererWindow renderWindow;
 		private Thread windowThread;
+		private Exception windowError;
         
 		public SimpleDirectXRenderer() : base()
 		{
@@ -158,20 +159,24 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 			base.AddRunningThread(windowThread);
 			windowThread.IsBackground = true;
 			windowDisplayed.Reset();
+			windowError = null;
 			windowThread.Start();		
 			// wait until window is displayed
 			windowDisplayed.WaitOne();
 			base.RemoveRunningThread(windowThread);
+			// pass on what stopped the window thread before the window was displayed
+			if (windowError != null)
+				throw windowError;
 		}
 		
 		private void ShowRenderWindow()
 		{
-			renderWindow = new SimpleDirectXRendererWindow(meshCount, sameConnectivity, showColorAttribute, colorAttributeName, showVectorAttribute, vectorAttributeName, size);
-
-			TriangleMesh inputMesh = null;
-			
 			try
 			{
+				renderWindow = new SimpleDirectXRendererWindow(meshCount, sameConnectivity, showColorAttribute, colorAttributeName, showVectorAttribute, vectorAttributeName, size);
+
+				TriangleMesh inputMesh = null;
+				
 				// read input meshes
 				for (int i = 0; i < meshCount; i++)
 				{
@@ -197,6 +202,17 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 			{
 				// stop thread
 				return;
+			}
+			catch(Exception e)
+			{
+				// stop thread, Execute throws the error
+				windowError = e;
+				return;
+			}
+			finally
+			{
+				// never leave Execute waiting
+				windowDisplayed.Set();
 			}
 
 			while(renderWindow.Created)

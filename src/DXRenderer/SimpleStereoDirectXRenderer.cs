@@ -104,6 +104,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 		}
 		private SimpleStereoDirectXRendererWindow renderWindow;
 		private Thread windowThread;
+		private Exception windowError;
         
 		public SimpleStereoDirectXRenderer() : base()
 		{
@@ -120,10 +121,14 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 			base.AddRunningThread(windowThread);
 			windowThread.IsBackground = true;
 			windowDisplayed.Reset();
+			windowError = null;
 			windowThread.Start();		
 			// wait until window is displayed
 			windowDisplayed.WaitOne();
 			base.RemoveRunningThread(windowThread);
+			// pass on what stopped the window thread before the window was displayed
+			if (windowError != null)
+				throw windowError;
 		}
 		
 		private void ShowRenderWindow()
@@ -132,17 +137,17 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 			string deviceErrorInfo;
 
 
-			renderWindow = new SimpleStereoDirectXRendererWindow(meshCount, sameConnectivity, showColorAttribute, colorAttributeName, out deviceOK, out deviceErrorInfo);
-
-			if (!deviceOK)
-			{
-				throw new MveException(this, "Unable to initialize stereo rendering D3D device.");
-			}
-
-			TriangleMesh inputMesh = null;
-			
 			try
 			{
+				renderWindow = new SimpleStereoDirectXRendererWindow(meshCount, sameConnectivity, showColorAttribute, colorAttributeName, out deviceOK, out deviceErrorInfo);
+
+				if (!deviceOK)
+				{
+					throw new MveException(this, "Unable to initialize stereo rendering D3D device. " + deviceErrorInfo);
+				}
+
+				TriangleMesh inputMesh = null;
+				
 				// read input meshes
 				for (int i = 0; i < meshCount; i++)
 				{
@@ -168,6 +173,17 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 			{
 				// stop thread
 				return;
+			}
+			catch(Exception e)
+			{
+				// stop thread, Execute throws the error
+				windowError = e;
+				return;
+			}
+			finally
+			{
+				// never leave Execute waiting
+				windowDisplayed.Set();
 			}
 
 			while(renderWindow.Created)

@@ -1,7 +1,8 @@
 // Stand-in for Managed DirectX 1.1 (Microsoft.DirectX.Direct3D): only what the renderer windows call.
 // It draws nothing. The device is never lost. At each Present it writes one line to standard output,
 // when it differs from the last one written for that window: the window's Text, what was drawn since
-// BeginScene, the view and world transforms, the light's direction and the text drawn with Font.DrawText.
+// BeginScene with the highest vertex index that it read from the index buffer, the view and world
+// transforms, the light's direction and the text drawn with Font.DrawText.
 
 #region Using directives
 
@@ -204,9 +205,13 @@ namespace Microsoft.DirectX.Direct3D
 		public Matrix World;
 	}
 
-	public class Surface
+	public class Surface : IDisposable
 	{
 		public void ReleaseGraphics()
+		{
+		}
+
+		public void Dispose()
 		{
 		}
 	}
@@ -274,8 +279,12 @@ namespace Microsoft.DirectX.Direct3D
 
 		public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primCount)
 		{
-			this.drawn.Add(string.Format("draw {0} {1} {2} {3} lighting {4} cull {5} diffuse {6:x8}", primitiveType, primCount,
-				this.VertexFormat, this.RenderState.FillMode, this.RenderState.Lighting ? "on" : "off", this.RenderState.CullMode, this.Material.Diffuse.ToArgb()));
+			Array indices = this.Indices.Lock(0, 0);
+			long highest = 0;
+			for (int i = startIndex; i < startIndex + primCount * (primitiveType == PrimitiveType.LineList ? 2 : 3); i++)
+				highest = Math.Max(highest, Convert.ToInt64(indices.GetValue(i)));
+			this.drawn.Add(string.Format("draw {0} {1} {2} {3} lighting {4} cull {5} diffuse {6:x8} up to vertex {7}", primitiveType, primCount,
+				this.VertexFormat, this.RenderState.FillMode, this.RenderState.Lighting ? "on" : "off", this.RenderState.CullMode, this.Material.Diffuse.ToArgb(), baseVertex + highest));
 		}
 
 		public void Present()
@@ -296,10 +305,11 @@ namespace Microsoft.DirectX.Direct3D
 		}
 	}
 
-	public class SwapChain
+	public class SwapChain : IDisposable
 	{
 		private Device device;
 		private Control window;
+		private bool disposed;
 
 		public SwapChain(Device device, PresentParameters presentationParameters)
 		{
@@ -309,7 +319,12 @@ namespace Microsoft.DirectX.Direct3D
 
 		public bool Disposed
 		{
-			get { return false; }
+			get { return this.disposed; }
+		}
+
+		public void Dispose()
+		{
+			this.disposed = true;
 		}
 
 		public Surface GetBackBuffer(int backBuffer, BackBufferType backBufferType)

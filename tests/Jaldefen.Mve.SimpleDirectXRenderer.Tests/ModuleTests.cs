@@ -2,6 +2,7 @@
 
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 using Jaldefen.Mve.Core;
@@ -51,7 +52,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer.Tests
 			string frame = WaitFor(Mono);
 			Assert.Contains("SimpleDirectXRenderer: 0%", this.Lines);
 			Assert.Contains("SimpleDirectXRenderer: 50%", this.Lines);
-			Assert.StartsWith(Mono + "draw TriangleList 12 Position, Normal Solid lighting on cull None diffuse ffffffff; view 1 0 0 0 0 1 0 0 0 0 1 0 0 0 5 1; world ", frame);
+			Assert.StartsWith(Mono + "draw TriangleList 12 Position, Normal Solid lighting on cull None diffuse ffffffff up to vertex 7; view 1 0 0 0 0 1 0 0 0 0 1 0 0 0 5 1; world ", frame);
 			Assert.EndsWith("'m' - play 25fps||1||8 vertices|12 triangles", frame);
 
 			Form window = Application.OpenForms[0];
@@ -77,7 +78,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer.Tests
 			Run(new SimpleDirectXRenderer { ShowVectorAttribute = true }, new CubeSource());
 
 			string frame = WaitFor(Mono);
-			Assert.Contains("; draw LineList 8 Position, Normal Solid lighting on cull None diffuse ff00ff00; ", frame);
+			Assert.Contains("; draw LineList 8 Position, Normal Solid lighting on cull None diffuse ff00ff00 up to vertex 15; ", frame);
 			Assert.EndsWith("; text ", frame); // no help unless ShowHelp is set
 		}
 
@@ -87,6 +88,18 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer.Tests
 			Run(new SimpleDirectXRenderer { MeshCount = 2, SameConnectivity = true }, new OneTriangleAfterFirstFrame());
 
 			Assert.StartsWith(Mono + "draw TriangleList 12 ", WaitFor(Mono));
+		}
+
+		[Fact]
+		public void BothModulesThrowFromExecuteWhenAFrameHasNoColorRGBAAttribute()
+		{
+			Module[] renderers = { new SimpleDirectXRenderer { MeshCount = 2, ShowColorAttribute = true }, new SimpleStereoDirectXRenderer { MeshCount = 2, ShowColorAttribute = true } };
+
+			foreach (Module renderer in renderers)
+				Assert.Equal("ColorRGBA attribute not found.", Assert.Throws<MveException>(() => Run(renderer, new OneTriangleAfterFirstFrame())).Message);
+			// the windows made on the ended window threads can be closed on no other thread
+			foreach (Form window in Application.OpenForms.Cast<Form>().ToArray())
+				window.Dispose();
 		}
 
 		[Fact]

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using Jaldefen.Mve.Core;
+using Jaldefen.Mve.Numerics;
 using Jaldefen.Mve.Visualization;
 using ShowMeshes;
 using Xunit;
@@ -48,20 +49,50 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer.Tests
 		{
 			bool deviceOK;
 			string deviceErrorInfo;
-			TriangleMesh cube = CubeSource.Cube(0), uncoloured = new TriangleMesh(cube.Points, cube.GetCells(typeof(Triangle))[0]);
-			uncoloured.AddPointAttrs("normals", cube.GetPointAttrs("normals"));
 			SimpleStereoDirectXRendererWindow stereo = new SimpleStereoDirectXRendererWindow(2, false, true, "", out deviceOK, out deviceErrorInfo);
-			stereo.SetMesh(0, cube);
+			stereo.SetMesh(0, CubeSource.Cube(0));
 			stereo.Render();
 
 			using (SimpleDirectXRendererWindow named = Window(1, true, "color"), found = Window(1, true, ""))
 			{
 				Assert.Contains(": draw TriangleList 12 Position, Normal, Diffuse ", Frame(named));
 				Assert.Contains(": draw TriangleList 12 Position, Normal, Diffuse ", Frame(found));
-				Assert.Equal("ColorRGBA attribute not found.", Assert.Throws<MveException>(() => found.SetMesh(0, uncoloured)).Message);
 			}
 			Assert.StartsWith("frm1: draw TriangleList 12 Position, Normal, Diffuse ", WaitFor("frm1: "));
-			Assert.Equal("ColorRGBA attribute not found.", Assert.Throws<MveException>(() => stereo.SetMesh(1, uncoloured)).Message);
+		}
+
+		[Fact]
+		public void BothWindowsIndexMoreThan65535VerticesAndTriangles()
+		{
+			// a closed strip of 70000 vertices and as many triangles
+			const int count = 70000;
+			Point3D[] points = new Point3D[count];
+			Normal3D[] normals = new Normal3D[count];
+			Triangle[] triangles = new Triangle[count];
+			for (int i = 0; i < count; i++)
+			{
+				points[i] = new Point3D(i, i % 2, 0);
+				normals[i] = new Normal3D(0, 0, 1);
+				triangles[i] = new Triangle(i, (i + 1) % count, (i + 2) % count);
+			}
+			TriangleMesh strip = new TriangleMesh(new UniformDataArray(points), new UniformDataArray(triangles));
+			strip.AddPointAttrs("normals", new UniformDataArray(normals));
+			const string drawn = "draw TriangleList 70000 Position, Normal Solid lighting on cull None diffuse ffffffff up to vertex 69999; " +
+				"draw LineList 70000 Position, Normal Solid lighting on cull None diffuse ffff0000 up to vertex 139999; ";
+
+			bool deviceOK;
+			string deviceErrorInfo;
+			SimpleStereoDirectXRendererWindow stereo = new SimpleStereoDirectXRendererWindow(1, false, false, "", out deviceOK, out deviceErrorInfo);
+			stereo.SetMesh(0, strip);
+			Press(stereo, 'n');
+			stereo.Render();
+			using (SimpleDirectXRendererWindow window = new SimpleDirectXRendererWindow(1, false, false, "", false, "", new Size(800, 600)))
+			{
+				window.SetMesh(0, strip);
+				Press(window, 'n');
+				Assert.Contains(": " + drawn, Frame(window));
+			}
+			Assert.StartsWith("frm1: " + drawn, WaitFor("frm1: "));
 		}
 
 		[Fact]
@@ -76,8 +107,8 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer.Tests
 				Raise(window, "MouseMove", new MouseEventArgs(MouseButtons.Left, 0, 100, 0, 0));
 
 				string frame = Frame(window);
-				Assert.Contains(": draw TriangleList 12 Position, Normal WireFrame lighting on cull Clockwise diffuse ffffffff; ", frame);
-				Assert.Contains("; draw LineList 8 Position, Normal WireFrame lighting on cull Clockwise diffuse ffff0000; ", frame);
+				Assert.Contains(": draw TriangleList 12 Position, Normal WireFrame lighting on cull Clockwise diffuse ffffffff up to vertex 7; ", frame);
+				Assert.Contains("; draw LineList 8 Position, Normal WireFrame lighting on cull Clockwise diffuse ffff0000 up to vertex 15; ", frame);
 				// dragged 100 pixels to the right: turned by -1 about the vertical axis
 				Assert.Contains("; world 0.54 0 0.841 0 0 1 0 0 -0.841 0 0.54 0 0 0 0 1; ", frame);
 			}

@@ -298,11 +298,15 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 
         protected void frm1_Resize(object sender, EventArgs e)
         {
+            sc1.Dispose();
+            ss1.Dispose();
             sc1 = new SwapChain(device, presentParameters[0]);
             ss1 = device.CreateDepthStencilSurface(frm1.Width, frm1.Height, DepthFormat.D16, MultiSampleType.None, 1, false);
         }
         protected void frm2_Resize(object sender, EventArgs e)
         {
+            sc2.Dispose();
+            ss2.Dispose();
             sc2 = new SwapChain(device, presentParameters[1]);
             ss2 = device.CreateDepthStencilSurface(frm2.Width, frm2.Height, DepthFormat.D16, MultiSampleType.None, 1, false);
         }
@@ -395,28 +399,28 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
 
             if (!sameCon || (sameCon && index == 0))
             {
-                ibs[index] = new Microsoft.DirectX.Direct3D.IndexBuffer(typeof(ushort), triangles[index].Count * 3, device, Usage.WriteOnly, Pool.Managed);
+                ibs[index] = new Microsoft.DirectX.Direct3D.IndexBuffer(typeof(int), triangles[index].Count * 3, device, Usage.WriteOnly, Pool.Managed);
 
-                ushort[] indices = (ushort[])(ibs[index].Lock(0, 0));
+                int[] indices = (int[])(ibs[index].Lock(0, 0));
 
-                for (ushort i = 0; i < triangles[index].Count && i < 65535; i++)
+                for (int i = 0; i < triangles[index].Count; i++)
                 {
                     Triangle t = (Triangle)triangles[index][i];
-                    indices[3 * i] = (ushort)t.V1;
-                    indices[3 * i + 1] = (ushort)t.V2;
-                    indices[3 * i + 2] = (ushort)t.V3;
+                    indices[3 * i] = t.V1;
+                    indices[3 * i + 1] = t.V2;
+                    indices[3 * i + 2] = t.V3;
                 }
 
                 ibs[index].Unlock();
 
-                nibs[index] = new Microsoft.DirectX.Direct3D.IndexBuffer(typeof(ushort), vertCount * 2, device, Usage.WriteOnly, Pool.Managed);
+                nibs[index] = new Microsoft.DirectX.Direct3D.IndexBuffer(typeof(int), vertCount * 2, device, Usage.WriteOnly, Pool.Managed);
 
-                indices = (ushort[])(nibs[index].Lock(0, 0));
+                indices = (int[])(nibs[index].Lock(0, 0));
 
-                for (ushort i = 0; i < vertCount && i < 65535; i++)
+                for (int i = 0; i < vertCount; i++)
                 {
                     indices[2 * i] = i;
-                    indices[2 * i + 1] = (ushort)(i + vertCount);
+                    indices[2 * i + 1] = i + vertCount;
                 }
 
                 nibs[index].Unlock();
@@ -523,7 +527,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
             {
                 if (autorun)
                 {
-                    currentMesh = System.Environment.TickCount / 40 % meshCount;
+                    currentMesh = (System.Environment.TickCount & int.MaxValue) / 40 % meshCount;
                 }
 
                 device.SetStreamSource(0, vbs[currentMesh], 0);
