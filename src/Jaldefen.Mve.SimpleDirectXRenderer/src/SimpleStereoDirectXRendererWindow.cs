@@ -39,7 +39,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
             get { return meshCount; }
         }
         private int currentMesh = -1; //showing nothing
-        private int makingScreenShots = 1;
+        private int currentEye = 1; //1 - frm1, 2 - frm2
 
         private Matrix world = Matrix.Identity, toCenter = Matrix.Identity, transformation = Matrix.Identity, scale = Matrix.Identity;
         private BoundingBox bb = null;
@@ -456,7 +456,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
         public void Render()
         {
             Surface bs1, bs2;
-            if (makingScreenShots != 2)
+            if (currentEye != 2)
             {
                 if (deviceLost)
                 {
@@ -485,14 +485,14 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
                 }
             }
 
-            if (frm1.Created && !sc1.Disposed && makingScreenShots == 1)
+            if (frm1.Created && !sc1.Disposed && currentEye == 1)
             {
                 bs1 = sc1.GetBackBuffer(0, BackBufferType.Mono);
                 device.SetRenderTarget(0, bs1);
                 device.DepthStencilSurface = ss1;
                 bs1.ReleaseGraphics();
             }
-            else if (frm2.Created && !sc2.Disposed && makingScreenShots == 2)
+            else if (frm2.Created && !sc2.Disposed && currentEye == 2)
             {
                 bs2 = sc2.GetBackBuffer(0, BackBufferType.Mono);
                 device.SetRenderTarget(0, bs2);
@@ -509,7 +509,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
             Matrix view = Matrix.Identity;
             view *= Matrix.Translation(0, 0, 5);
             
-            switch (makingScreenShots)
+            switch (currentEye)
             {
                 case 1:
                     view *= Matrix.Translation(0.04f, 0.0f, 0.0f);
@@ -565,7 +565,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
             device.EndScene();
             try
             {
-                if (makingScreenShots == 1)
+                if (currentEye == 1)
                 {
                     sc1.Present();
                 }
@@ -580,13 +580,13 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
                 return;
             }
 
-            switch (makingScreenShots)
+            switch (currentEye)
             {
                 case 1:
-                    makingScreenShots = 2;
+                    currentEye = 2;
                     break;
                 case 2:
-                    makingScreenShots = 1;
+                    currentEye = 1;
                     break;
             }
         }
