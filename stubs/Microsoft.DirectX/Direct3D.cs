@@ -31,7 +31,7 @@ namespace Microsoft.DirectX.Direct3D
 	public enum Pool { Managed = 1 }
 	public enum PrimitiveType { LineList = 2, TriangleList = 4 }
 	[Flags] public enum DrawTextFormat { Left = 0, Top = 0, NoClip = 0x100 }
-	[Flags] public enum VertexFormats { Position = 0x2, Normal = 0x10, Diffuse = 0x40, Texture1 = 0x100 }
+	[Flags] public enum VertexFormats { Position = 0x2, Normal = 0x10, Diffuse = 0x40 }
 
 	public class DeviceLostException : DirectXException
 	{
@@ -115,11 +115,6 @@ namespace Microsoft.DirectX.Direct3D
 			public Vector3 Position;
 			public float Nx, Ny, Nz;
 			public int Color;
-		}
-
-		public struct PositionNormalTextured
-		{
-			public const VertexFormats Format = VertexFormats.Position | VertexFormats.Normal | VertexFormats.Texture1;
 		}
 	}
 

@@ -299,7 +299,7 @@ namespace Jaldefen.Mve.SimpleDirectXRenderer
                     2 * vertCount,
                     device,
                     Usage.WriteOnly,
-                    Microsoft.DirectX.Direct3D.CustomVertex.PositionNormalTextured.Format,
+                    Microsoft.DirectX.Direct3D.CustomVertex.PositionNormal.Format,
                     Pool.Managed);
 
                 Microsoft.DirectX.Direct3D.CustomVertex.PositionNormal[] verts =
