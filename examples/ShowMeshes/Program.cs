@@ -44,7 +44,15 @@ namespace ShowMeshes
 			CubeSource source = new CubeSource();
 			renderer.Connect("MeshIndex", source, "MeshIndex");
 			source.Connect("TriangleMesh", renderer, "TriangleMesh");
-			renderer.Execute();
+			try
+			{
+				renderer.Execute();
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine(e.Message);
+				return 1;
+			}
 
 			Console.WriteLine("Press Enter to exit.");
 			Console.ReadLine();
